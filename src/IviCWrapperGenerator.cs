@@ -4,14 +4,9 @@ using System.IO;
 using Microsoft.CSharp;
 using Agilent.TMFramework;
 using Agilent.TMFramework.InstrumentDriverInterop;
-using Agilent.TMFramework.InstrumentDriverInterop.Design.InternalUtils.CGen;
 using Agilent.TMFramework.InstrumentDriverInterop.Design.InternalUtils;
-using Agilent.TMFramework.InstrumentDriverInterop.Design.InternalUtils.VppIncludeParser;
-using Agilent.TMFramework.InstrumentDriverInterop.Design.InternalUtils.VppParseUtil;
 using System.CodeDom;
 
-using CodeType = Agilent.TMFramework.InstrumentDriverInterop.Design.InternalUtils.CGen.CodeType;
-using CodeUnit = Agilent.TMFramework.InstrumentDriverInterop.Design.InternalUtils.CGen.CodeUnit;
 
 namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 {

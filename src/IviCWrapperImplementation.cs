@@ -6,8 +6,6 @@ using System.CodeDom.Compiler;
 using System.Resources;
 using System.Reflection;
 using Agilent.TMFramework.InstrumentIO;
-using Agilent.TMFramework.TestPlan.Design;
-using Agilent.TMFramework.UserInterface;
 using Agilent.TMFramework.InternalUtils.CodeGen;
 using Agilent.TMFramework.InternalUtils;
 using Agilent.TMFramework.InstrumentDriverInterop;
@@ -50,7 +48,7 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 		/// 64-bit versions of the driver are assumed to be available.
 		/// </summary>
 		internal IviCWrapperImplementation(string fileNamePrefix) 
-			: base (fileNamePrefix, VppDriverType.Ivic, typeof(IviCWrapperImplementation))
+			: base (fileNamePrefix, VppDriverType.IviC, typeof(IviCWrapperImplementation))
 		{
 			// This replaces whatever namespace the base constructor set, so generated wrappers go
 			// into m_wrapperNamespace.
@@ -64,7 +62,7 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 		/// </summary>
 		internal IviCWrapperImplementation(string prefix, string includeFileName, string fpFileName, 
 			string dllFileName)
-				: base (VppDriverType.Ivic, typeof(IviCWrapperImplementation), prefix, includeFileName, 
+				: base (VppDriverType.IviC, typeof(IviCWrapperImplementation), prefix, includeFileName, 
 				fpFileName, dllFileName)
 		{
 			m_nameSpaceName = m_wrapperNamespace;
@@ -88,9 +86,12 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 				throw new ArgumentNullException("keyFile");
 			}
 
+			m_keyFileName = keyFile;
+			m_delaySign = delaySign;
+
 			// The driver type is set after the chained constructors have run, so it overrides any
 			// value they left.
-			VppLibrary.DriverType = VppDriverType.Ivic;
+			VppLibrary.DriverType = VppDriverType.IviC;
 		}
 
 		/// <summary>
@@ -101,7 +102,7 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 		{
 			m_nameSpaceName = m_wrapperNamespace;
 			// The supplied library's driver type is forced to Ivic, whatever it held before.
-			VppLibrary.DriverType = VppDriverType.Ivic;
+			VppLibrary.DriverType = VppDriverType.IviC;
 			// Resources are looked up against this type's manifest resources.
 			m_rm = new ResourceManager(typeof(IviCWrapperImplementation));
 		}

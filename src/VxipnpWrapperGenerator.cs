@@ -55,7 +55,7 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
         {
             // This overload passes the driver type and the implementation type explicitly. The
             // other constructors leave those choices to the implementation.
-            m_generator = new VxipnpWrapperImplementation(VppDriverType.VppGenerated, typeof(VxipnpWrapperImplementation), prefix, includeFileName, fpFileName, dllFileName);
+            m_generator = new VxipnpWrapperImplementation(VppDriverType.VXIplugNplay, typeof(VxipnpWrapperImplementation), prefix, includeFileName, fpFileName, dllFileName);
             m_generator.WrapperProgress += new ProgressUpdateEventHandler(WrapperImplementationProgress);
         }
 
