@@ -53,14 +53,6 @@ ViStatus _VI_FUNC hard_odd (ViSession vi, ViInt64 big);
 			return library;
 		}
 
-		private static VppFunction Function(VppLibrary library, string name)
-		{
-			foreach (VppFunction func in library.VppFunctions)
-				if (func.OriginalFunctionName == name)
-					return func;
-			return null;
-		}
-
 		[Fact]
 		public void HeaderParsesPrototypesParameterTypesAndDefines()
 		{
@@ -68,8 +60,8 @@ ViStatus _VI_FUNC hard_odd (ViSession vi, ViInt64 big);
 
 			Assert.Equal(new[] { "hard_init", "hard_close", "hard_fetch", "hard_static", "hard_odd" },
 				Array.ConvertAll(library.VppFunctions.ToArray(), f => ((VppFunction) f).OriginalFunctionName));
-			Assert.Same(Function(library, "hard_init"), library.InitFunction);
-			Assert.Same(Function(library, "hard_close"), library.CloseFunction);
+			Assert.Same(library.FunctionNamed("hard_init"), library.InitFunction);
+			Assert.Same(library.FunctionNamed("hard_close"), library.CloseFunction);
 			Assert.Null(library.ResetFunction);
 
 			VppFunction init = library.InitFunction;
@@ -78,7 +70,7 @@ ViStatus _VI_FUNC hard_odd (ViSession vi, ViInt64 big);
 			Assert.Equal("vi", ((VppParameter) init.VppParameters[3]).TranslatedName);
 			Assert.False(init.HasViSessionAsFirstParameter);
 
-			VppFunction fetch = Function(library, "hard_fetch");
+			VppFunction fetch = library.FunctionNamed("hard_fetch");
 			Assert.True(fetch.HasViSessionAsFirstParameter);
 			Assert.Equal(new[] { VppParameterType.ViSessionHandle, VppParameterType.ViString, VppParameterType.ViInt32,
 				VppParameterType.ViReal64Array, VppParameterType.ViInt16Array, VppParameterType.ViPInt32,
@@ -88,7 +80,7 @@ ViStatus _VI_FUNC hard_odd (ViSession vi, ViInt64 big);
 			Assert.Equal(new[] { "System.Int32", "System.String", "System.Int32", "System.Double[]", "System.Int16[]",
 				"System.Int32&", "System.String&", "System.String&", "System.Int16&", "System.Int32", "System.UInt16",
 				"System.Double&", "System.Single" }, Array.ConvertAll(fetch.VppParameters.ToArray(), p => DotNetType((VppParameter) p)));
-			Assert.Equal(0, Function(library, "hard_static").NumParameters);
+			Assert.Equal(0, library.FunctionNamed("hard_static").NumParameters);
 
 			Assert.Equal("42", library.Defines["HARD_DEC"]);
 			Assert.Equal("31", library.Defines["HARD_HEX"]);
@@ -117,8 +109,8 @@ ViStatus _VI_FUNC hard_odd (ViSession vi, ViInt64 big);
 			StringWriter log = new StringWriter();
 			VppLibrary library = ParseHeader(HardHeader, log);
 
-			Assert.False(Function(library, "hard_odd").IncludeInTarget);
-			Assert.True(Function(library, "hard_fetch").IncludeInTarget);
+			Assert.False(library.FunctionNamed("hard_odd").IncludeInTarget);
+			Assert.True(library.FunctionNamed("hard_fetch").IncludeInTarget);
 			Assert.Contains("hard_odd is excluded: the type of parameter 2, \"ViInt64 big\"", log.ToString());
 		}
 
@@ -194,7 +186,7 @@ control 1 input ""Session""
 			Assert.Equal("The \"session\" handle.", VppFpParser.ControlForParameterNumber(4, init).HelpText);
 			Assert.Null(VppFpParser.ControlForParameterNumber(5, init));
 
-			VppFpPanel fetch = Function(library, "hard_fetch").FpPanel;
+			VppFpPanel fetch = library.FunctionNamed("hard_fetch").FpPanel;
 			Assert.Equal("Session", VppFpParser.ControlForParameterNumber(1, fetch).Label);
 			Assert.Equal(2, fetch.Position);
 			Assert.Null(library.CloseFunction.FpPanel);

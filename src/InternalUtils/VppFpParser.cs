@@ -152,7 +152,7 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design.InternalUtils
 					panel = new VppFpPanel(words[1].Value, numPanels++);
 					control = null;
 					helpTarget = panel;
-					VppFunction func = FindFunction(panel.Name);
+					VppFunction func = m_library.FunctionNamed(panel.Name);
 					if (func == null)
 						log.WriteLine(VppParameter.Rm.GetString("Fp_PanelWithoutFunction"), panel.Name, m_fileName);
 					else
@@ -192,16 +192,6 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design.InternalUtils
 			m_library.FpFunctionTreeHeader = new VppFpTreeHeader(
 				(VppFpTreeNode[]) treeNodes.ToArray(typeof(VppFpTreeNode)));
 			log.WriteLine(VppParameter.Rm.GetString("Fp_Summary"), m_fileName, numPanels, treeNodes.Count);
-		}
-
-		private VppFunction FindFunction(string name)
-		{
-			foreach (VppFunction func in m_library.VppFunctions)
-			{
-				if (func.OriginalFunctionName == name)
-					return func;
-			}
-			return null;
 		}
 
 		private VxipnpParseFpFileException Fail(TextWriter log, string resxName, params object[] args)

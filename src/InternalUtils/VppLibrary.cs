@@ -160,7 +160,14 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design.InternalUtils
 		/// </summary>
 		private VppFunction FindFunction(string name)
 		{
-			string cName = m_fileNamePrefix + "_" + name;
+			return FunctionNamed(m_fileNamePrefix + "_" + name);
+		}
+
+		/// <summary>
+		/// The header's function of the C name cName (any case), or null.
+		/// </summary>
+		internal VppFunction FunctionNamed(string cName)
+		{
 			foreach (VppFunction func in m_vppFunctions)
 			{
 				if (String.Compare(func.OriginalFunctionName, cName, StringComparison.OrdinalIgnoreCase) == 0)
