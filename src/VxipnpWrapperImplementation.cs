@@ -82,7 +82,7 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
         /// <summary>
         /// Should the XML doc comments be written out?
         /// </summary>
-        protected bool m_generateXmlDocComments;
+        protected bool m_generateXmlDocComments = true;
 
         /// <summary>
         /// Use to cancel long lasting wrapper generations.
@@ -494,7 +494,6 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 			codeOptions.BracingStyle = "C";
 
             // Call the other Overload with these pre-made parameters
-            this.GenerateXmlDocComments = true;
 			return GenerateWrapper(csFileName, nameSpaceName,
 				dllFileName, docFileName, incResultsLog, 
 				fpResultsLog, transResultsLog, compileResultsLog,
@@ -3029,15 +3028,14 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 
             if (this.GenerateXmlDocComments)
             {
-                // The doc path is quoted so that paths with spaces survive. LibDirs is appended as
-                // given.
+                // The doc path is quoted so that paths with spaces survive, as LibDirs is below.
                 m_compilerParameters.CompilerOptions +=
                     " /doc:\"" + m_docFileName + "\"";
             }
 
             if (this.LibDirs != null)
             {
-                m_compilerParameters.CompilerOptions += " /lib:" + this.LibDirs;
+                m_compilerParameters.CompilerOptions += " /lib:\"" + this.LibDirs + "\"";
             }
 
             m_results = this.CompileAssembly(m_compilerParameters);
@@ -3631,7 +3629,7 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
                     for (int enumIndex = 0; enumIndex < labCount; enumIndex++)
                     {
                         CodePrimitiveExpression init;
-						// The driver's value strings are parsed with the current culture. String
+						// The driver's value strings are C, so parsed with the invariant culture. String
 						// types and unknown types are emitted as string literals.
 						switch( basicEnumType )
                         {
@@ -3649,7 +3647,8 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 
                             case VppParameterType.ViReal32:
 							case VppParameterType.ViReal64:
-								init = new CodePrimitiveExpression(double.Parse(parmValues[enumIndex]));
+								init = new CodePrimitiveExpression(double.Parse(parmValues[enumIndex],
+									System.Globalization.CultureInfo.InvariantCulture));
 								break;
 
                             default:

@@ -1,6 +1,7 @@
 using System;
 using System.CodeDom.Compiler;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -104,6 +105,47 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Tests
 			};
 			Assert.Equal(-1, cancelled.GenerateWrapper(null, null, Path.Combine(dir, "sdmmCancelled.dll"), null));
 			Assert.False(File.Exists(Path.Combine(dir, "sdmmCancelled.dll")));
+		}
+
+		[Fact]
+		public void GenerateXmlDocCommentsFalseWritesNoDocFile()
+		{
+			string dir = Drivers.NewFolder();
+			VxipnpWrapperGenerator generator = Sdmm();
+			generator.GenerateXmlDocComments = false;
+
+			Assert.Equal(0, generator.GenerateWrapper(null, null, Path.Combine(dir, "sdmmNoDoc.dll"), Path.Combine(dir, "sdmm.xml")));
+
+			Assert.True(File.Exists(Path.Combine(dir, "sdmmNoDoc.dll")));
+			Assert.False(File.Exists(Path.Combine(dir, "sdmm.xml")));
+			Assert.False(generator.GenerateXmlDocComments);
+		}
+
+		[Fact]
+		public void RealRingValuesKeepTheirFractionUnderACommaDecimalCulture()
+		{
+			string dir = Drivers.NewFolder();
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Assert.Equal(0, Sdmm().GenerateWrapper(Path.Combine(dir, "sdmm.cs"), null, Path.Combine(dir, "sdmmDe.dll"), null));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
+			Assert.Contains("0.1D,", File.ReadAllText(Path.Combine(dir, "sdmm.cs")));
+		}
+
+		[Fact]
+		public void LibDirsWithASpaceCompiles()
+		{
+			string dir = Drivers.NewFolder();
+			VxipnpWrapperGenerator generator = Sdmm();
+			generator.LibDirs = Directory.CreateDirectory(Path.Combine(dir, "lib dir")).FullName;
+
+			Assert.Equal(0, generator.GenerateWrapper(null, null, Path.Combine(dir, "sdmmLib.dll"), null));
 		}
 
 		[Fact]
