@@ -2968,12 +2968,18 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
                     FileMode.Create, FileAccess.Write);
                 StreamWriter csOutput = new StreamWriter(fileStream);
 
-                EmitSourceCode(csOutput);
+                try
+                {
+                    EmitSourceCode(csOutput);
 
-                // The stream is flushed and the writer closed after emitting. Closing the
-                // StreamWriter also closes the FileStream.
-                fileStream.Flush();
-                csOutput.Close();
+                    // The stream is flushed after emitting, and the writer closed even when
+                    // emitting throws. Closing the StreamWriter also closes the FileStream.
+                    fileStream.Flush();
+                }
+                finally
+                {
+                    csOutput.Close();
+                }
             }
         }
 
