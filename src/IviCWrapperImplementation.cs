@@ -501,11 +501,11 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 			// The thrown type comes from RuntimeExceptionType, so a subclass that overrides that
 			// property changes it. The type must have a constructor taking a string and the status
 			// value.
-			CodeObjectCreateExpression javaBaby = new CodeObjectCreateExpression();
-			javaBaby.CreateType = new CodeTypeReference(RuntimeExceptionType);
-			javaBaby.Parameters.Add(new CodeVariableReferenceExpression(formattedParmName));
-			javaBaby.Parameters.Add(new CodePropertyReferenceExpression(new CodeBaseReferenceExpression(), "LastStatusCode"));
-			throwStmt.ToThrow = javaBaby;
+			CodeObjectCreateExpression exceptionCreate = new CodeObjectCreateExpression();
+			exceptionCreate.CreateType = new CodeTypeReference(RuntimeExceptionType);
+			exceptionCreate.Parameters.Add(new CodeVariableReferenceExpression(formattedParmName));
+			exceptionCreate.Parameters.Add(new CodePropertyReferenceExpression(new CodeBaseReferenceExpression(), "LastStatusCode"));
+			throwStmt.ToThrow = exceptionCreate;
 
 			ifStmt.TrueStatements.Add(throwStmt);
 
@@ -741,11 +741,11 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 
 			CodeThrowExceptionStatement throwStmt = new CodeThrowExceptionStatement();
 
-			CodeObjectCreateExpression javaBaby = new CodeObjectCreateExpression();
-			javaBaby.CreateType = new CodeTypeReference(RuntimeExceptionType);
-			javaBaby.Parameters.Add(new CodeVariableReferenceExpression(formattedParmName));
-			javaBaby.Parameters.Add(new CodePropertyReferenceExpression(new CodeBaseReferenceExpression(), "LastStatusCode"));
-			throwStmt.ToThrow = javaBaby;
+			CodeObjectCreateExpression exceptionCreate = new CodeObjectCreateExpression();
+			exceptionCreate.CreateType = new CodeTypeReference(RuntimeExceptionType);
+			exceptionCreate.Parameters.Add(new CodeVariableReferenceExpression(formattedParmName));
+			exceptionCreate.Parameters.Add(new CodePropertyReferenceExpression(new CodeBaseReferenceExpression(), "LastStatusCode"));
+			throwStmt.ToThrow = exceptionCreate;
 
 			ifStmt.TrueStatements.Add(throwStmt);
 
@@ -844,7 +844,7 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 			VerifyInherentIviFnGetError(func, transResultsLog);
 			
 			func = m_vppLibrary.GetNextCoercionRecordFunction;
-			VerifyInherentIviFnGetNextCorecionRecord(func, transResultsLog);
+			VerifyInherentIviFnGetNextCoercionRecord(func, transResultsLog);
 
 			func = m_vppLibrary.GetNextInterchangeWarningFunction;
 			VerifyInherentIviFnGetNextInterchangeWarning(func, transResultsLog);
@@ -1355,7 +1355,7 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 		/// Verifies the GetNextCoercionRecord function.
 		/// </summary>
 		/// <param name="func"></param>
-		private void VerifyInherentIviFnGetNextCorecionRecord(VppFunction func,
+		private void VerifyInherentIviFnGetNextCoercionRecord(VppFunction func,
 			TextWriter transResultLog)
 		{
 			if (func == null)
@@ -1368,7 +1368,7 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 				VppParameterType.Session, //ViSession
 				VppParameterType.Int32, //ViInt32
 				VppParameterType.String }); //ViString
-		} // VerifyInherentIviFnGetNextCorecionRecord()
+		} // VerifyInherentIviFnGetNextCoercionRecord()
 
 		/// <summary>
 		/// Verifies the GetNextInterchangeWarning function.

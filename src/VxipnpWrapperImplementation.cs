@@ -3001,18 +3001,18 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
             string taAssembliesDir = 
                 InstallPaths.GetTMFrameworkAssembliesDir();
 
-            string tavxi11Assembly = "Agilent.TMFramework.InstrumentDriverInterop.dll";
-            string fullTavxi11Path =
-                System.IO.Path.Combine(taAssembliesDir, tavxi11Assembly);
+            string taInteropAssembly = "Agilent.TMFramework.InstrumentDriverInterop.dll";
+            string fullTaInteropAssemblyPath =
+                System.IO.Path.Combine(taAssembliesDir, taInteropAssembly);
             // If the framework assembly is not in its install folder, the bare file name is
             // passed, and the compiler resolves it through its normal reference search.
-            if(!System.IO.File.Exists(fullTavxi11Path))
+            if(!System.IO.File.Exists(fullTaInteropAssemblyPath))
             {
-                fullTavxi11Path = tavxi11Assembly;
+                fullTaInteropAssemblyPath = taInteropAssembly;
             }
-            if (m_compilerParameters.ReferencedAssemblies.Contains(fullTavxi11Path) == false)
+            if (m_compilerParameters.ReferencedAssemblies.Contains(fullTaInteropAssemblyPath) == false)
             {
-                m_compilerParameters.ReferencedAssemblies.Add(fullTavxi11Path);
+                m_compilerParameters.ReferencedAssemblies.Add(fullTaInteropAssemblyPath);
             }
 
             string taInstrIOAssembly = "Agilent.TMFramework.InstrumentIO.dll";
@@ -3050,10 +3050,10 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
             if (m_cancelWrapperGeneration)
                 return;
 
-            ProgressUpdateEventArgs progressArgs2 = 
+            ProgressUpdateEventArgs progressArgs = 
                 new ProgressUpdateEventArgs( 
                 GetResourceString("Vpp_Progress_CheckWrapperConsistency"), 95);
-            OnWrapperProgress(progressArgs2);
+            OnWrapperProgress(progressArgs);
 
             // Compiler output and errors are logged only when the compiler produced output text.
             if (m_results.Output.Count > 0)
@@ -3527,9 +3527,9 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 
             // Empty arrays keep the parameter loop in AddFuncDescriptionToComments from running.
             // That loop would otherwise dereference the null function passed here.
-            string[] holderDedicatedNULLARRAY = new string[0];
+            string[] emptyStrings = new string[0];
             AddFuncDescriptionToComments(null, false, comment, 
-                holderDedicatedNULLARRAY, holderDedicatedNULLARRAY, 
+                emptyStrings, emptyStrings, 
                 enumType.Comments, true);
 			
             for (int ndx=0; ndx<labels.Length; ndx++)
@@ -3594,18 +3594,18 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
         protected internal void CodeGenAddEnumMapping(ref CodeMemberMethod cm,
             VppFunction func)
         {
-            ArrayList liz = func.VppParameters;
+            ArrayList parms = func.VppParameters;
             // This loop uses NumParameters while the other loops use VppParameters.Count. The two
             // are expected to agree.
             int numParms = func.NumParameters;
             for (int parmIndex = 0; parmIndex < numParms; parmIndex++)
             {
-                VppParameter parm = (VppParameter) liz[parmIndex];
+                VppParameter parm = (VppParameter) parms[parmIndex];
                 if( parm.IsEnum
                     && parm.PublicEnum.MapValues )
                 {
                     VppParameterType basicEnumType = parm.PublicEnum.EnumType;
-                    int labCount = parm.PublicEnum.Labels.Length;
+                    int labelCount = parm.PublicEnum.Labels.Length;
                     string [] parmValues = parm.PublicEnum.Values;
                     CodeTypeReference basicEnumRef = 
                         VppParameter.CodeTypeReferenceForVppParameterType(basicEnumType);
@@ -3631,8 +3631,8 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
                     string enumMapName = enumName + "Map";
 
                     // Enum values iterator
-                    CodePrimitiveExpression[] initParms = new CodePrimitiveExpression[labCount];
-                    for (int enumIndex = 0; enumIndex < labCount; enumIndex++)
+                    CodePrimitiveExpression[] initParms = new CodePrimitiveExpression[labelCount];
+                    for (int enumIndex = 0; enumIndex < labelCount; enumIndex++)
                     {
                         CodePrimitiveExpression init;
 						// The driver's value strings are C, so parsed with the invariant culture. String
