@@ -101,7 +101,7 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 			: base(vppLib)
 		{
 			m_nameSpaceName = m_wrapperNamespace;
-			// The supplied library's driver type is forced to Ivic, whatever it held before.
+			// The supplied library's driver type is forced to IviC, whatever it held before.
 			VppLibrary.DriverType = VppDriverType.IviC;
 			// Resources are looked up against this type's manifest resources.
 			m_rm = new ResourceManager(typeof(IviCWrapperImplementation));
@@ -327,14 +327,11 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 				paramName);
 			construct.Parameters.Add(param);
 
-			CodeVariableReferenceExpression paramNameRef =
-				new CodeVariableReferenceExpression(paramName);
-
 			// Set up the body of the constructor
 			//
 			// : base(resourceName, idQuery, reset)
 			//
-			paramNameRef = new CodeVariableReferenceExpression("resourceName");
+			CodeVariableReferenceExpression paramNameRef = new CodeVariableReferenceExpression("resourceName");
 			// The base constructor receives resourceName, idQuery and reset in this order. The
 			// generated class therefore needs a base constructor with a (string, bool, bool)
 			// signature.
@@ -560,14 +557,11 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 				paramName);
 			construct.Parameters.Add(param);
 
-			CodeVariableReferenceExpression paramNameRef =
-				new CodeVariableReferenceExpression(paramName);
-
 			// Set up the body of the constructor
 			//
 			// : base(resourceName, idQuery, reset, optionString)
 			//
-			paramNameRef = new CodeVariableReferenceExpression("resourceName");
+			CodeVariableReferenceExpression paramNameRef = new CodeVariableReferenceExpression("resourceName");
 			construct.BaseConstructorArgs.Add(paramNameRef);
 
 			paramNameRef = new CodeVariableReferenceExpression("idQuery");

@@ -835,10 +835,7 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
                 codeCompileUnit.AssemblyCustomAttributes.Add(attributeDeclaration);
             }
 			
-            CodeDomProvider codeProvider = m_codeDomProvider;
-            CompilerParameters compilerParms = parameters;
-
-            return codeProvider.CompileAssemblyFromDom(compilerParms, codeCompileUnit);
+            return m_codeDomProvider.CompileAssemblyFromDom(parameters, codeCompileUnit);
         }
 
         /// <summary>
@@ -2418,8 +2415,7 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
                 int invalid = orig.IndexOfAny(xmlEntities);
                 if (invalid != -1)
                 {
-                    string holdFixXml = FixXmlString(orig);
-                    return holdFixXml;
+                    return FixXmlString(orig);
                 }
             }
             return orig;
@@ -3331,7 +3327,7 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
                 VppParameter.FieldDirectionForVppParameterType(origType);
 
             // self_test's Parm 2 (starting at 1) is exposed as the specified short type
-            if (ndx == 1 && doSelfTestInt32Kludge != false)
+            if (ndx == 1 && doSelfTestInt32Kludge)
             {
                 parm.Type = VppParameter.CodeTypeReferenceForVppParameterType(
                     VppParameterType.ViPInt16);
@@ -3615,7 +3611,7 @@ namespace Agilent.TMFramework.InstrumentDriverInterop.Design
 
                     // Declare/Cast Driver enum value.
                     string enumName = "parm" + parmIndex;
-                    // Make object available to caller for target-language translatino
+                    // Make object available to caller for target-language translation
                     parm.RawParmName = enumName;
 
                     CodeVariableDeclarationStatement preEnumVar =
